@@ -1,0 +1,89 @@
+using Sunny.UI;
+using System;
+using System.Collections.Generic;
+
+namespace Obsalin
+{
+    public partial class FrmZensaRix : FrmWithCallBack
+    {
+        #region Ho
+
+        public async void MountSession()
+        {
+            BtnProses.Enabled = true;
+            BtnActions.Enabled = true;
+            AddLog(BaseConfig<TranslationText>.Current.ReadyToStart, "", true);
+            if (IsLastSessionNotCompleted)
+            {
+                IsLastSessionNotCompleted = false;
+                var _p = this;
+                var msg = BaseConfig<TranslationText>.Current.SessionNotCompleted.Replace(name, ToolName);
+                var dr = _p.ShowAskDialog("", msg, UIStyle.Orange, true);
+                if (dr)
+                {
+                    this.BtnContinue.Visible = true;
+                    Log.Datas = Session.Logs;
+                    Log.AdaPerubahan = true;
+                    Result.Datas = Session.Results;
+                    Result.AdaPerubahan = true;
+                    _p.FrmMenu.LblJum(_p.Account, Result.Datas.Count.ToString());
+                    timerSaveSetting.Enabled = true;
+
+
+                    await Browser.InitDriver();
+                }
+                else
+                {
+                    this.BtnContinue.Visible = false;
+
+                    Session.Page = 1;
+                    Session.ScrollKe = 1;
+                    Session.IsProcessing = false;
+                    Session.IsStopScroll = false;
+
+                    Session.Targets = new List<LeadTarget>();
+                    Session.Logs = new List<Log>();
+                    Session.Results = new List<Lead>();
+                    Log.Datas = Session.Logs;
+                    Log.AdaPerubahan = true;
+                    Result.Datas = Session.Results;
+                    Result.AdaPerubahan = true;
+                    Session.LastUpdate = DateTime.UtcNow;
+                    timerSaveSetting.Enabled = true;
+
+                    await Browser.InitDriver();
+
+                }
+            }
+        }
+
+        #endregion
+
+        #region Filterisasi
+
+        private async void HandlerSettingClick(object sender, EventArgs e)
+        {
+            var rer = Session.Cfg.FilterUrls;
+            FrmZensaRixSetting frm = new FrmZensaRixSetting(Session);
+            frm.Render();
+            frm.ShowDialog();
+            if (frm.IsOK)
+            {
+                SaveSession(true);
+                var ext3 = Session.Cfg.FilterUrls;
+                if (rer != ext3)
+                {
+                    Driver?.DisposeAsync();
+                    Browser?.DisposeBrowser();
+                    SetupBrowser();
+                    await Browser.InitBrowser();
+                }
+                ext3 = null;
+            }
+
+            frm.Dispose();
+        }
+
+        #endregion
+    }
+}

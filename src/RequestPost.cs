@@ -1,0 +1,12 @@
+using System;
+
+namespace Obsalin
+{
+    public class RequestPost
+    {
+        public String url { get; set; }
+        public string id { get; set; }
+        public string text { get; set; }
+        public string type { get; set; }
+    }
+}
