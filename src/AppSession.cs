@@ -5,11 +5,16 @@
  */
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace Obsalin
 {
     public class AppSession
     {
+        public string Id { get; set; } = Guid.NewGuid().ToString("N");
+        [JsonIgnore]
+        public Account Account { get; set; }
+        public string Target { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }
         public string LastProcess { get; set; }
@@ -32,6 +37,10 @@ namespace Obsalin
         public int JmlUpdate { get; set; }
         public int JmlIgnored { get; set; }
         public DateTime LastUpdate { get; set; }
+        public AppSession() : this("", "", new AppSettings())
+        {
+        }
+
         /// <summary>
         /// Every list starts empty, so callers can append without null checks. Cfg is stored by
         /// reference as given.

@@ -1,6 +1,5 @@
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
-using Obsalin.Properties;
 using Sunny.UI;
 using System;
 using System.ComponentModel;
@@ -28,7 +27,9 @@ namespace Obsalin
         public void ShowWaiting(int inSecond)
         {
             Invoke(new Action(delegate {
-                
+                this.Waiting.Visible = true;
+                this.TimerWaiting.Interval = Math.Max(1, inSecond) * 1000;
+                this.TimerWaiting.Enabled = true;
             }));
         }
       
@@ -73,10 +74,12 @@ namespace Obsalin
 
         public async Task GetList()
         {
+            await PerformScrapeAsync();
         }
 
         public async void GetDetail()
         {
+            Start();
         }
 
         protected override void Dispose(bool disposing)

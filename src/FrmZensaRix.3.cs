@@ -17,7 +17,7 @@ namespace Obsalin
             {
                 IsLastSessionNotCompleted = false;
                 var _p = this;
-                var msg = BaseConfig<TranslationText>.Current.SessionNotCompleted.Replace(name, ToolName);
+                var msg = BaseConfig<TranslationText>.Current.SessionNotCompleted.Replace("{ToolName}", ToolName);
                 var dr = _p.ShowAskDialog("", msg, UIStyle.Orange, true);
                 if (dr)
                 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Mapster;
 
 using Microsoft.CSharp.RuntimeBinder;
-using Serenity.Services;
 using Sunny.UI;
 
 using WebView2.DevTools.Dom;

@@ -1,10 +1,4 @@
 using Microsoft.Web.WebView2.WinForms;
-using Obsalin.Api;
-using Obsalin.Api.Entities;
-using Serene.Entity.Repositories;
-using Serenity.Abstractions;
-using Serenity.Data;
-using Serenity.Services;
 using Sunny.UI;
 using System;
 using System.Linq;

@@ -15,11 +15,11 @@ public partial class FrmZensaRix : FrmWithCallBack
     {
         if (ShowAskDialog(Module1.SERT("", 508836250), Module1.SERT("", 958653543), UIStyle.Orange, 0 != 0))
         {
-            string text = await WebView2Helper.ClearCache(base.Browser.WebView);
+            string text = await WebView2Helper.ClearCache(this.Browser.WebView);
             if (!string.IsNullOrEmpty(text))
             {
                 UIMessageTip.ShowOk(global::TranslationText.Current.Successfully, -1, default(bool?), default(Point?), 0 != 0);
-                await base.Browser.NavigateAndWaitAsync(text, 30000);
+                await this.Browser.NavigateAndWaitAsync(text, 30000);
             }
         }
     }
@@ -32,7 +32,7 @@ public partial class FrmZensaRix : FrmWithCallBack
         }
         catch (Exception ex)
         {
-            base.AddLog(Module1.SERT("", 442455495) + ex.Message, Module1.SERT("쮟쮨쮨쮵쮨", 509725658), true);
+            this.AddLog(Module1.SERT("", 442455495) + ex.Message, Module1.SERT("쮟쮨쮨쮵쮨", 509725658), true);
         }
     }
 
@@ -43,15 +43,15 @@ public partial class FrmZensaRix : FrmWithCallBack
         context.Step = 0;
         try
         {
-            if (base.IsDevelopment)
+            if (this.IsDevelopment)
             {
-                int toolId = base.ToolId;
+                int toolId = this.ToolId;
                 int objId = 201;
                 App.IsiListKode(toolId, objId, Module1.SERT("", 1517611843), Module1.SERT("", 565102675));
-                int toolId2 = base.ToolId;
+                int toolId2 = this.ToolId;
                 int objId2 = 201;
                 App.IsiListKode(toolId2, objId2, Module1.SERT("", 1829729740), Module1.SERT("", 1387215534));
-                int toolId3 = base.ToolId;
+                int toolId3 = this.ToolId;
                 int objId3 = 201;
                 App.IsiListKode(toolId3, objId3, Module1.SERT("", 557444529), Module1.SERT("", 1177271805));
             }
@@ -60,7 +60,7 @@ public partial class FrmZensaRix : FrmWithCallBack
         catch (Exception ex)
         {
             Exception exz = ex;
-            base.AddLog(string.Format(Module1.SERT("", 907645872), context.Step, exz.Message), Module1.SERT("嫻嫌嫌嫑嫌", 1146641086), true);
+            this.AddLog(string.Format(Module1.SERT("", 907645872), context.Step, exz.Message), Module1.SERT("嫻嫌嫌嫑嫌", 1146641086), true);
         }
     }
 }

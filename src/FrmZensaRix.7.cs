@@ -1,14 +1,11 @@
-using Serenity.Data;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using AngleSharp.Dom;
-using Serenity.IO;
-using Text = Serenity.IO.Text;
+using CT = TranslationText;
 using Obsalin;
 using Z.ExtensionMethods;
 using Microsoft.Web.WebView2.WinForms;
-using Noply;
 using Sunny.UI;
 using Microsoft.Win32;
 using Mapster;

@@ -7,15 +7,7 @@ using AngleSharp.Html.Parser;
 using Microsoft.Web.WebView2.Core;
 
 using Obsalin;
-using Obsalin.Services;
-
-using Serenity.Services;
 using Sunny.UI;
-using Sunny.UI.Win32;
-using Turbo.Browser.EdgiumBrowser;
-using Turbo.DevTools.Network;
-using Turbo.Helpers.Services;
-using Turbo.Innovative.Services;
 
 using Z.ExtensionMethods;
 
@@ -23,7 +15,7 @@ namespace Obsalin
 {
     public partial class FrmZensaRix : FrmWithCallBack
     {
-        private async void BtnProses_Click(object sender, EventArgs e)
+        private async void StartScrapeUI()
         {
             int step = 0;
             try

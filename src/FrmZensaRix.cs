@@ -1,7 +1,4 @@
 using Mapster;
-using Obsalin.Core;
-using Obsalin.Shared;
-using Obsalin.Z;
 using Sunny.UI;
 using System;
 using System.Collections.Generic;
@@ -21,7 +18,7 @@ namespace Obsalin
     public partial class FrmZensaRix : FrmWithCallBack
     {
         public Account Account;
-        public object FrmMenu;
+        public FrmMenu FrmMenu;
         public int ToolId = 954;
         public string ToolCode = "";
         public string ToolName = "";
@@ -85,7 +82,7 @@ namespace Obsalin
         public FrmZensaRix(Account account, dynamic frmMenu)
         {
             InitializeComponent();
-            SetupForm(account, frmMenu);
+            Load += (s, e) => SetupForm(account, frmMenu);
         }
 
         private void BtnProses_Click(object sender, EventArgs e)
@@ -202,7 +199,7 @@ namespace Obsalin
         {
             if (StringHelper.IsNumber(this.Category.SelectedValue))
             {
-                this.Session.Category = Convert.ToInt32(this.Category.SelectedValue);
+                this.Session.Category = Convert.ToInt32(this.Category.SelectedValue).ToString();
                 await this.SetDataList();
             }
         }
@@ -243,7 +240,8 @@ namespace Obsalin
         {
             Invoke(new Action(() =>
             {
-                this.Waiting.Visible = this.BtnProses.Visible = false;
+                this.Waiting.Visible = false;
+                this.BtnProses.Visible = true;
                 this.TimerWaiting.Enabled = false;
             }));
         }
@@ -256,12 +254,17 @@ namespace Obsalin
         private async void OnBrowserReady()
         {
             this.SaveSession(false);
+            this.BtnProses.Visible = true;
+            this.MountSession();
         }
 
         private async void OnDriverInitiated()
         {
             // Untuk menampilkan Web Browser
-            Controls.Add(Browser.WebView);
+            MainContainer.Panel1.Controls.Add(Browser.WebView);
+            Driver = Browser.Driver;
+            BtnProses.Enabled = true;
+            if (Session.IsProcessing) AddNext();
         }
 
         private void OnResponseFiltered(object sender, ObsalinEventArgs e)
@@ -290,6 +293,8 @@ namespace Obsalin
         private async void SetupForm(Account account, object frmMenu)
         {
             int e = 0;
+            this.Account = account;
+            this.FrmMenu = frmMenu as FrmMenu;
             try
             {
                 e = 1;
@@ -300,6 +305,7 @@ namespace Obsalin
                     Category = AppConfigHelper.LastCategory(),
                     Target = AppConfigHelper.LastTarget()
                 };
+                this.LoadSession();
 
                 // Setup Browser
                 this.SetupBrowser();
@@ -355,7 +361,6 @@ namespace Obsalin
 
         private async void StartScrape()
         {
-            this.Session.IsProcessing = true;
             StartScrapeUI();
             SaveSession();
             this.Result.Start(this.Session);

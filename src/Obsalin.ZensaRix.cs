@@ -184,6 +184,13 @@ namespace Obsalin
             }
         }
         
+        public string ApiUrlMyObsaLin { get; set; }
+
+        public AppSettings Clone()
+        {
+            return (AppSettings)this.MemberwiseClone();
+        }
+
         public AppSettings()
         {
             PhoneFormat = global::Module1.SERT("", 1686799849);

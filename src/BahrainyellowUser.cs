@@ -1,7 +1,0 @@
-namespace Obsalin
-{
-    public class BahrainyellowUser
-    {
-        public BahrainyellowUser data { get; set; }
-    }
-}

@@ -1,0 +1,347 @@
+// Stand-in for Microsoft.Web.WebView2 (WinForms control, CoreWebView2) and WebView2.DevTools.Dom: drives Debian's headless Chromium over the DevTools protocol.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Microsoft.Web.WebView2.Core;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WebView2.DevTools.Dom;
+
+namespace Microsoft.Web.WebView2.Core
+{
+    public class CoreWebView2CreationProperties
+    {
+        public string UserDataFolder { get; set; }
+    }
+
+    public class CoreWebView2NavigationCompletedEventArgs : EventArgs
+    {
+        internal CoreWebView2NavigationCompletedEventArgs(bool ok) => IsSuccess = ok;
+        public bool IsSuccess { get; }
+    }
+
+    public class CoreWebView2
+    {
+        internal readonly ClientWebSocket Ws = new();
+        internal WinForms.WebView2 Owner;
+        internal Process DevTools;
+        internal int Port;
+        internal string Target;
+        readonly ConcurrentDictionary<int, TaskCompletionSource<JObject>> calls = new();
+        readonly SemaphoreSlim gate = new(1);
+        int nextId, gen;
+        bool failed;
+
+        internal CoreWebView2() { }
+
+        public string Source { get; private set; } = "about:blank";
+
+        public void Navigate(string uri) => Go("Page.navigate", new JObject { ["url"] = uri });
+
+        public void OpenDevToolsWindow() => DevTools = Owner.Launch("", Owner.TempDir(),
+            $"http://127.0.0.1:{Port}/devtools/inspector.html?ws=127.0.0.1:{Port}/devtools/page/{Target}");
+
+        internal static async Task<T> Within<T>(Task<T> task, string what)
+        {
+            if (await Task.WhenAny(task, Task.Delay(30000)).ConfigureAwait(false) != task)
+                throw new TimeoutException(what + " timed out");
+            return await task.ConfigureAwait(false);
+        }
+
+        internal static async void Ignore(Task task)
+        {
+            try { await task.ConfigureAwait(false); } catch { }
+        }
+
+        // Protocol errors throw InvalidOperationException; JS exceptions (exceptionDetails) throw Exception.
+        internal async Task<JObject> Send(string method, JObject args = null)
+        {
+            var id = Interlocked.Increment(ref nextId);
+            var tcs = calls[id] = new TaskCompletionSource<JObject>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var msg = new JObject { ["id"] = id, ["method"] = method, ["params"] = args ?? new JObject() };
+            var bytes = new ArraySegment<byte>(Encoding.UTF8.GetBytes(msg.ToString(Formatting.None)));
+            await gate.WaitAsync().ConfigureAwait(false);
+            try { await Ws.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None).ConfigureAwait(false); }
+            finally { gate.Release(); }
+            var res = await Within(tcs.Task, method).ConfigureAwait(false);
+            if (res["error"] is JObject e)
+                throw new InvalidOperationException($"{method}: {e["message"]} {e["data"]}".Trim());
+            var r = res["result"] as JObject ?? new JObject();
+            if (r["exceptionDetails"] is JObject x)
+                throw new Exception($"{method}: {x["text"]} {x["exception"]?["description"]}".Trim());
+            return r;
+        }
+
+        internal async void Loop()
+        {
+            var buf = new byte[1 << 16];
+            var ms = new MemoryStream();
+            try
+            {
+                while (true)
+                {
+                    var r = await Ws.ReceiveAsync(new ArraySegment<byte>(buf), CancellationToken.None).ConfigureAwait(false);
+                    if (r.MessageType == WebSocketMessageType.Close)
+                        break;
+                    ms.Write(buf, 0, r.Count);
+                    if (!r.EndOfMessage)
+                        continue;
+                    var m = JObject.Parse(Encoding.UTF8.GetString(ms.ToArray()));
+                    ms.SetLength(0);
+                    if (m["id"] != null && calls.TryRemove((int)m["id"], out var tcs))
+                        tcs.TrySetResult(m);
+                    else if (m["method"] != null)
+                        OnEvent((string)m["method"], m["params"] as JObject ?? new JObject());
+                }
+            }
+            catch { }
+            foreach (var tcs in calls.Values)
+                tcs.TrySetException(new Exception("DevTools connection closed"));
+        }
+
+        void OnEvent(string method, JObject p)
+        {
+            var frame = p["frame"];
+            if (method == "Page.frameNavigated" && frame["parentId"] == null)
+                Source = (string)frame["url"] + (string)frame["urlFragment"];
+            else if (method == "Page.navigatedWithinDocument" && (string)p["frameId"] == Target)
+                Source = (string)p["url"];
+            else if (method == "Page.loadEventFired")
+            {
+                Owner.Loaded(this, !failed);
+                failed = false;
+            }
+            else if (method == "Fetch.requestPaused")
+                Ignore(Send("Fetch.failRequest", new JObject { ["requestId"] = p["requestId"], ["errorReason"] = "BlockedByClient" }));
+        }
+
+        internal void Go(string method, JObject args) => Ignore(GoAsync(method, args, Owner.AllowImages?.Invoke() ?? true, ++gen));
+
+        async Task GoAsync(string method, JObject args, bool allow, int g)
+        {
+            var block = new JObject { ["patterns"] = new JArray(new JObject { ["resourceType"] = "Image" }) };
+            await Send(allow ? "Fetch.disable" : "Fetch.enable", allow ? null : block).ConfigureAwait(false);
+            var r = await Send(method, args).ConfigureAwait(false);
+            if (g == gen)
+                failed = r["errorText"] != null;
+            if (g == gen && !failed && args?["url"] != null && r["loaderId"] == null)
+                Owner.Loaded(this, true); // same-document navigation: no load event follows
+        }
+    }
+}
+
+namespace Microsoft.Web.WebView2.WinForms
+{
+    public class WebView2 : Control
+    {
+        readonly List<Process> procs = new();
+        readonly List<string> temps = new();
+        Task init;
+
+        public WebView2() => AppDomain.CurrentDomain.ProcessExit += (s, e) => Shutdown();
+
+        public CoreWebView2CreationProperties CreationProperties { get; set; }
+        public CoreWebView2 CoreWebView2 { get; private set; }
+        public Func<bool> AllowImages { get; set; }
+        public WebView2DevToolsContext DevToolsContext { get; internal set; }
+        public event EventHandler<CoreWebView2NavigationCompletedEventArgs> NavigationCompleted;
+
+        public Uri Source
+        {
+            get => CoreWebView2 != null && Uri.TryCreate(CoreWebView2.Source, UriKind.Absolute, out var u) ? u : null;
+            set => CoreWebView2.Navigate(value.ToString());
+        }
+
+        public Task EnsureCoreWebView2Async() => init ??= Start();
+
+        public void Reload() => CoreWebView2.Go("Page.reload", null);
+
+        async Task Start()
+        {
+            var dir = CreationProperties?.UserDataFolder;
+            var line = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Launch("--headless --disable-gpu --remote-debugging-port=0 --remote-debugging-address=127.0.0.1 --remote-allow-origins=* --window-size=1280,900",
+                string.IsNullOrEmpty(dir) ? TempDir() : dir, "about:blank", (s, e) =>
+                {
+                    if (e.Data == null)
+                        line.TrySetException(new Exception("chromium exited before DevTools was listening"));
+                    else if (e.Data.StartsWith("DevTools listening on "))
+                        line.TrySetResult(e.Data);
+                });
+            var ws = await CoreWebView2.Within(line.Task, "chromium start").ConfigureAwait(false);
+            var port = new Uri(ws.Substring(ws.IndexOf("ws://"))).Port;
+            using var wc = new WebClient { Proxy = null };
+            var list = await CoreWebView2.Within(wc.DownloadStringTaskAsync($"http://127.0.0.1:{port}/json/list"), "json/list").ConfigureAwait(false);
+            var page = JArray.Parse(list).First(t => (string)t["type"] == "page");
+            var core = new CoreWebView2 { Owner = this, Port = port, Target = (string)page["id"] };
+            using (var cts = new CancellationTokenSource(30000))
+                await core.Ws.ConnectAsync(new Uri((string)page["webSocketDebuggerUrl"]), cts.Token).ConfigureAwait(false);
+            core.Loop();
+            foreach (var m in new[] { "Page.enable", "Runtime.enable", "Network.enable" })
+                await core.Send(m).ConfigureAwait(false);
+            CoreWebView2 = core;
+        }
+
+        internal string TempDir()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "webview2-" + Guid.NewGuid().ToString("N"))).FullName;
+            temps.Add(dir);
+            return dir;
+        }
+
+        internal Process Launch(string flags, string dir, string url, DataReceivedEventHandler onError = null)
+        {
+            var exe = Environment.GetEnvironmentVariable("CHROMIUM_PATH");
+            var args = $"{flags} --no-sandbox --no-first-run --user-data-dir=\"{dir}\" --disable-background-networking --disable-component-update --disable-sync {url}";
+            var p = Process.Start(new ProcessStartInfo(string.IsNullOrEmpty(exe) ? "/usr/bin/chromium" : exe, args.Trim())
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true
+            });
+            procs.Add(p);
+            p.ErrorDataReceived += onError ?? ((s, e) => { });
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        internal void Loaded(CoreWebView2 core, bool ok)
+        {
+            Task.Run(() => NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs(ok)));
+            CoreWebView2.Ignore(Snap(core));
+        }
+
+        async Task Snap(CoreWebView2 core)
+        {
+            var r = await core.Send("Page.captureScreenshot", new JObject { ["format"] = "png" }).ConfigureAwait(false);
+            var img = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)r["data"])));
+            if (IsHandleCreated)
+                BeginInvoke((Action)(() =>
+                {
+                    BackgroundImageLayout = ImageLayout.Zoom;
+                    BackgroundImage = img;
+                }));
+        }
+
+        void Shutdown()
+        {
+            try { CoreWebView2?.Ws.Abort(); } catch { }
+            foreach (var p in procs)
+                try { p.Kill(); p.WaitForExit(3000); } catch { }
+            procs.Clear();
+            foreach (var d in temps)
+                try { Directory.Delete(d, true); } catch { }
+            temps.Clear();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Shutdown();
+            base.Dispose(disposing);
+        }
+    }
+}
+
+namespace WebView2.DevTools.Dom
+{
+    public static class WebView2DevToolsContextExtensions
+    {
+        public static Task<WebView2DevToolsContext> CreateDevToolsContextAsync(this CoreWebView2 coreWebView) => Task.FromResult(coreWebView.Owner.DevToolsContext = new WebView2DevToolsContext(coreWebView));
+    }
+
+    public class WebView2DevToolsContext
+    {
+        internal const string XPathFn = "function(x){var r=document.evaluate(x,this,null,XPathResult.ORDERED_NODE_SNAPSHOT_TYPE,null),a=[];"
+            + "for(var i=0;i<r.snapshotLength;i++)a.push(r.snapshotItem(i));return a}";
+        static int count;
+        internal readonly CoreWebView2 Core;
+        internal readonly string Group = "devtoolsdom" + Interlocked.Increment(ref count);
+
+        internal WebView2DevToolsContext(CoreWebView2 core) => Core = core;
+
+        public bool IsDevToolsActive => Core.DevTools?.HasExited == false;
+
+        public async Task<HtmlElement[]> XPathAsync(string xpath)
+        {
+            var expr = $"({XPathFn}).call(document,{JsonConvert.ToString(xpath)})";
+            return await Collect(await Core.Send("Runtime.evaluate", new JObject { ["expression"] = expr, ["objectGroup"] = Group }).ConfigureAwait(false)).ConfigureAwait(false);
+        }
+
+        public async Task<HtmlElement> WaitForXPathAsync(string xpath, int timeout = 30000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    var found = await XPathAsync(xpath).ConfigureAwait(false);
+                    if (found.Length > 0)
+                        return found[0];
+                }
+                catch (InvalidOperationException e) when (e.Message.Contains("context"))
+                {
+                }
+                if (sw.ElapsedMilliseconds >= timeout)
+                    return null;
+                await Task.Delay(100).ConfigureAwait(false);
+            }
+        }
+
+        public Task ClearBrowserCache() => Core.Send("Network.clearBrowserCache");
+
+        public Task DisposeAsync() => Core.Send("Runtime.releaseObjectGroup", new JObject { ["objectGroup"] = Group });
+
+        internal async Task<HtmlElement[]> Collect(JObject r)
+        {
+            var id = (string)r["result"]["objectId"];
+            var props = await Core.Send("Runtime.getProperties", new JObject { ["objectId"] = id, ["ownProperties"] = true }).ConfigureAwait(false);
+            CoreWebView2.Ignore(Core.Send("Runtime.releaseObject", new JObject { ["objectId"] = id }));
+            return props["result"].Where(p => int.TryParse((string)p["name"], out _)).OrderBy(p => int.Parse((string)p["name"]))
+                .Select(p => new HtmlElement(this, (string)p["value"]["objectId"])).ToArray();
+        }
+    }
+
+    public class HtmlElement
+    {
+        readonly WebView2DevToolsContext ctx;
+        readonly string id;
+
+        internal HtmlElement(WebView2DevToolsContext ctx, string id)
+        {
+            this.ctx = ctx;
+            this.id = id;
+        }
+
+        public async Task<HtmlElement[]> XPathAsync(string xpath) =>
+            await ctx.Collect(await Call(WebView2DevToolsContext.XPathFn, false, xpath).ConfigureAwait(false)).ConfigureAwait(false);
+
+        public Task EvaluateFunctionAsync(string script, params object[] args) => EvaluateFunctionAsync<JToken>(script, args);
+
+        public async Task<T> EvaluateFunctionAsync<T>(string script, params object[] args)
+        {
+            var v = (await Call(script, true, new object[] { this }.Concat(args ?? new object[0]).ToArray()).ConfigureAwait(false))["result"]["value"];
+            return v == null || v.Type == JTokenType.Null ? default : v.ToObject<T>();
+        }
+
+        Task<JObject> Call(string fn, bool byValue, params object[] args) => ctx.Core.Send("Runtime.callFunctionOn", new JObject
+        {
+            ["functionDeclaration"] = fn,
+            ["objectId"] = id,
+            ["arguments"] = new JArray(args.Select(a => a is HtmlElement e ? new JObject { ["objectId"] = e.id }
+                : new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) })),
+            ["awaitPromise"] = true,
+            ["returnByValue"] = byValue,
+            ["objectGroup"] = ctx.Group
+        });
+    }
+}
