@@ -39,7 +39,7 @@ namespace Microsoft.Web.WebView2.Core
         internal string Target;
         readonly ConcurrentDictionary<int, TaskCompletionSource<JObject>> calls = new();
         readonly SemaphoreSlim gate = new(1);
-        int nextId, gen;
+        int nextId;
         bool failed;
 
         internal CoreWebView2() { }
@@ -51,19 +51,12 @@ namespace Microsoft.Web.WebView2.Core
         public void OpenDevToolsWindow() => DevTools = Owner.Launch("", Owner.TempDir(),
             $"http://127.0.0.1:{Port}/devtools/inspector.html?ws=127.0.0.1:{Port}/devtools/page/{Target}");
 
-        internal static async Task<T> Within<T>(Task<T> task, string what)
-        {
-            if (await Task.WhenAny(task, Task.Delay(30000)).ConfigureAwait(false) != task)
-                throw new TimeoutException(what + " timed out");
-            return await task.ConfigureAwait(false);
-        }
-
         internal static async void Ignore(Task task)
         {
             try { await task.ConfigureAwait(false); } catch { }
         }
 
-        // Protocol errors throw InvalidOperationException; JS exceptions (exceptionDetails) throw Exception.
+        // CDP errors throw InvalidOperationException, JS exceptions throw Exception.
         internal async Task<JObject> Send(string method, JObject args = null)
         {
             var id = Interlocked.Increment(ref nextId);
@@ -73,10 +66,12 @@ namespace Microsoft.Web.WebView2.Core
             await gate.WaitAsync().ConfigureAwait(false);
             try { await Ws.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None).ConfigureAwait(false); }
             finally { gate.Release(); }
-            var res = await Within(tcs.Task, method).ConfigureAwait(false);
+            if (await Task.WhenAny(tcs.Task, Task.Delay(30000)).ConfigureAwait(false) != tcs.Task)
+                throw new TimeoutException(method + " timed out");
+            var res = await tcs.Task.ConfigureAwait(false);
             if (res["error"] is JObject e)
                 throw new InvalidOperationException($"{method}: {e["message"]} {e["data"]}".Trim());
-            var r = res["result"] as JObject ?? new JObject();
+            var r = (JObject)res["result"];
             if (r["exceptionDetails"] is JObject x)
                 throw new Exception($"{method}: {x["text"]} {x["exception"]?["description"]}".Trim());
             return r;
@@ -100,7 +95,7 @@ namespace Microsoft.Web.WebView2.Core
                     ms.SetLength(0);
                     if (m["id"] != null && calls.TryRemove((int)m["id"], out var tcs))
                         tcs.TrySetResult(m);
-                    else if (m["method"] != null)
+                    else
                         OnEvent((string)m["method"], m["params"] as JObject ?? new JObject());
                 }
             }
@@ -118,24 +113,23 @@ namespace Microsoft.Web.WebView2.Core
                 Source = (string)p["url"];
             else if (method == "Page.loadEventFired")
             {
-                Owner.Loaded(this, !failed);
+                Owner.Loaded(!failed);
                 failed = false;
             }
             else if (method == "Fetch.requestPaused")
                 Ignore(Send("Fetch.failRequest", new JObject { ["requestId"] = p["requestId"], ["errorReason"] = "BlockedByClient" }));
         }
 
-        internal void Go(string method, JObject args) => Ignore(GoAsync(method, args, Owner.AllowImages?.Invoke() ?? true, ++gen));
+        internal void Go(string method, JObject args) => Ignore(GoAsync(method, args, Owner.AllowImages?.Invoke() ?? true));
 
-        async Task GoAsync(string method, JObject args, bool allow, int g)
+        async Task GoAsync(string method, JObject args, bool allow)
         {
-            var block = new JObject { ["patterns"] = new JArray(new JObject { ["resourceType"] = "Image" }) };
-            await Send(allow ? "Fetch.disable" : "Fetch.enable", allow ? null : block).ConfigureAwait(false);
+            var images = new JObject { ["patterns"] = new JArray(new JObject { ["resourceType"] = "Image" }) };
+            await Send(allow ? "Fetch.disable" : "Fetch.enable", allow ? null : images).ConfigureAwait(false);
             var r = await Send(method, args).ConfigureAwait(false);
-            if (g == gen)
-                failed = r["errorText"] != null;
-            if (g == gen && !failed && args?["url"] != null && r["loaderId"] == null)
-                Owner.Loaded(this, true); // same-document navigation: no load event follows
+            failed = r["errorText"] != null;
+            if (!failed && args != null && r["loaderId"] == null)
+                Owner.Loaded(true); // same-document navigation: no load event follows
         }
     }
 }
@@ -145,10 +139,14 @@ namespace Microsoft.Web.WebView2.WinForms
     public class WebView2 : Control
     {
         readonly List<Process> procs = new();
-        readonly List<string> temps = new();
+        readonly string temp = Path.Combine(Path.GetTempPath(), "webview2-" + Guid.NewGuid().ToString("N"));
         Task init;
 
-        public WebView2() => AppDomain.CurrentDomain.ProcessExit += (s, e) => Shutdown();
+        public WebView2()
+        {
+            BackgroundImageLayout = ImageLayout.Zoom;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Shutdown();
+        }
 
         public CoreWebView2CreationProperties CreationProperties { get; set; }
         public CoreWebView2 CoreWebView2 { get; private set; }
@@ -158,7 +156,7 @@ namespace Microsoft.Web.WebView2.WinForms
 
         public Uri Source
         {
-            get => CoreWebView2 != null && Uri.TryCreate(CoreWebView2.Source, UriKind.Absolute, out var u) ? u : null;
+            get => Uri.TryCreate(CoreWebView2?.Source, UriKind.Absolute, out var u) ? u : null;
             set => CoreWebView2.Navigate(value.ToString());
         }
 
@@ -178,10 +176,11 @@ namespace Microsoft.Web.WebView2.WinForms
                     else if (e.Data.StartsWith("DevTools listening on "))
                         line.TrySetResult(e.Data);
                 });
-            var ws = await CoreWebView2.Within(line.Task, "chromium start").ConfigureAwait(false);
+            new CancellationTokenSource(30000).Token.Register(() => line.TrySetException(new TimeoutException("chromium start timed out")));
+            var ws = await line.Task.ConfigureAwait(false);
             var port = new Uri(ws.Substring(ws.IndexOf("ws://"))).Port;
             using var wc = new WebClient { Proxy = null };
-            var list = await CoreWebView2.Within(wc.DownloadStringTaskAsync($"http://127.0.0.1:{port}/json/list"), "json/list").ConfigureAwait(false);
+            var list = await wc.DownloadStringTaskAsync($"http://127.0.0.1:{port}/json/list").ConfigureAwait(false);
             var page = JArray.Parse(list).First(t => (string)t["type"] == "page");
             var core = new CoreWebView2 { Owner = this, Port = port, Target = (string)page["id"] };
             using (var cts = new CancellationTokenSource(30000))
@@ -192,44 +191,30 @@ namespace Microsoft.Web.WebView2.WinForms
             CoreWebView2 = core;
         }
 
-        internal string TempDir()
-        {
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "webview2-" + Guid.NewGuid().ToString("N"))).FullName;
-            temps.Add(dir);
-            return dir;
-        }
+        internal string TempDir() => Directory.CreateDirectory(Path.Combine(temp, Guid.NewGuid().ToString("N"))).FullName;
 
         internal Process Launch(string flags, string dir, string url, DataReceivedEventHandler onError = null)
         {
             var exe = Environment.GetEnvironmentVariable("CHROMIUM_PATH");
             var args = $"{flags} --no-sandbox --no-first-run --user-data-dir=\"{dir}\" --disable-background-networking --disable-component-update --disable-sync {url}";
-            var p = Process.Start(new ProcessStartInfo(string.IsNullOrEmpty(exe) ? "/usr/bin/chromium" : exe, args.Trim())
-            {
-                UseShellExecute = false,
-                RedirectStandardError = true
-            });
+            var p = Process.Start(new ProcessStartInfo(string.IsNullOrEmpty(exe) ? "/usr/bin/chromium" : exe, args) { UseShellExecute = false, RedirectStandardError = true });
             procs.Add(p);
-            p.ErrorDataReceived += onError ?? ((s, e) => { });
+            p.ErrorDataReceived += onError;
             p.BeginErrorReadLine();
             return p;
         }
 
-        internal void Loaded(CoreWebView2 core, bool ok)
+        internal async void Loaded(bool ok)
         {
-            Task.Run(() => NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs(ok)));
-            CoreWebView2.Ignore(Snap(core));
-        }
-
-        async Task Snap(CoreWebView2 core)
-        {
-            var r = await core.Send("Page.captureScreenshot", new JObject { ["format"] = "png" }).ConfigureAwait(false);
-            var img = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)r["data"])));
-            if (IsHandleCreated)
-                BeginInvoke((Action)(() =>
-                {
-                    BackgroundImageLayout = ImageLayout.Zoom;
-                    BackgroundImage = img;
-                }));
+            _ = Task.Run(() => NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs(ok)));
+            try
+            {
+                var r = await CoreWebView2.Send("Page.captureScreenshot", new JObject { ["format"] = "png" }).ConfigureAwait(false);
+                var img = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)r["data"])));
+                if (IsHandleCreated)
+                    BeginInvoke((Action)(() => BackgroundImage = img));
+            }
+            catch { }
         }
 
         void Shutdown()
@@ -238,9 +223,7 @@ namespace Microsoft.Web.WebView2.WinForms
             foreach (var p in procs)
                 try { p.Kill(); p.WaitForExit(3000); } catch { }
             procs.Clear();
-            foreach (var d in temps)
-                try { Directory.Delete(d, true); } catch { }
-            temps.Clear();
+            try { Directory.Delete(temp, true); } catch { }
         }
 
         protected override void Dispose(bool disposing)
@@ -265,7 +248,7 @@ namespace WebView2.DevTools.Dom
             + "for(var i=0;i<r.snapshotLength;i++)a.push(r.snapshotItem(i));return a}";
         static int count;
         internal readonly CoreWebView2 Core;
-        internal readonly string Group = "devtoolsdom" + Interlocked.Increment(ref count);
+        internal readonly string Group = "dom" + Interlocked.Increment(ref count);
 
         internal WebView2DevToolsContext(CoreWebView2 core) => Core = core;
 
@@ -282,17 +265,11 @@ namespace WebView2.DevTools.Dom
             var sw = Stopwatch.StartNew();
             while (true)
             {
-                try
-                {
-                    var found = await XPathAsync(xpath).ConfigureAwait(false);
-                    if (found.Length > 0)
-                        return found[0];
-                }
-                catch (InvalidOperationException e) when (e.Message.Contains("context"))
-                {
-                }
-                if (sw.ElapsedMilliseconds >= timeout)
-                    return null;
+                HtmlElement found = null;
+                try { found = (await XPathAsync(xpath).ConfigureAwait(false)).FirstOrDefault(); }
+                catch (InvalidOperationException e) when (e.Message.Contains("context")) { }
+                if (found != null || sw.ElapsedMilliseconds >= timeout)
+                    return found;
                 await Task.Delay(100).ConfigureAwait(false);
             }
         }
@@ -303,9 +280,7 @@ namespace WebView2.DevTools.Dom
 
         internal async Task<HtmlElement[]> Collect(JObject r)
         {
-            var id = (string)r["result"]["objectId"];
-            var props = await Core.Send("Runtime.getProperties", new JObject { ["objectId"] = id, ["ownProperties"] = true }).ConfigureAwait(false);
-            CoreWebView2.Ignore(Core.Send("Runtime.releaseObject", new JObject { ["objectId"] = id }));
+            var props = await Core.Send("Runtime.getProperties", new JObject { ["objectId"] = r["result"]["objectId"], ["ownProperties"] = true }).ConfigureAwait(false);
             return props["result"].Where(p => int.TryParse((string)p["name"], out _)).OrderBy(p => int.Parse((string)p["name"]))
                 .Select(p => new HtmlElement(this, (string)p["value"]["objectId"])).ToArray();
         }
@@ -316,11 +291,7 @@ namespace WebView2.DevTools.Dom
         readonly WebView2DevToolsContext ctx;
         readonly string id;
 
-        internal HtmlElement(WebView2DevToolsContext ctx, string id)
-        {
-            this.ctx = ctx;
-            this.id = id;
-        }
+        internal HtmlElement(WebView2DevToolsContext ctx, string id) => (this.ctx, this.id) = (ctx, id);
 
         public async Task<HtmlElement[]> XPathAsync(string xpath) =>
             await ctx.Collect(await Call(WebView2DevToolsContext.XPathFn, false, xpath).ConfigureAwait(false)).ConfigureAwait(false);

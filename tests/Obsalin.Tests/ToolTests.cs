@@ -90,5 +90,166 @@ namespace Obsalin.Tests
                 Assert.Contains(Ui.Get<AxLog>(frm, "Log").Datas, l => l.Message == Ct.StopByUser);
             });
         }
+        [Fact]
+        public void Export_to_excel_writes_the_results()
+        {
+            Ui.With(frm =>
+            {
+                var result = Ui.Get<AxScrape>(frm, "Result");
+                result.AddData(new Lead { ExtId = "1", Name = "Pearl Grill", Phone = "17112233" });
+                var lead = new Lead { ExtId = "2", Name = "Dilmun Cafe", Website = "http://dilmun.example" };
+                result.AddData(lead);
+                Ui.Call(frm, "ShowResult", lead, new TabResult { Name = 250, Phone = 150, Address = 100, Website = 150, Search = 260 });
+                Assert.Same(Session(frm).Results, result.Datas);
+                Environment.CurrentDirectory = Path.GetTempPath();
+                var file = Path.Combine(Path.GetTempPath(), "ǆǻǠǦǯ.xlsx");
+                File.Delete(file);
+                Ui.Click(frm, Ui.Get<Button>(frm, "BtnExportToExcel"));
+                Ui.Pump(() => File.Exists(file), 20);
+                var rows = MiniExcel.Query(file, useHeaderRow: true).Cast<System.Collections.Generic.IDictionary<string, object>>().ToList();
+                Assert.Equal(new[] { "Pearl Grill", "Dilmun Cafe" }, rows.Select(r => (string)r["Name"]));
+                Assert.Equal("http://dilmun.example", rows[1]["Website"]);
+            });
+        }
+        [Fact]
+        public void Add_list_creates_it_on_the_service_reloads_and_opens_its_page()
+        {
+            var name = "Added " + Guid.NewGuid();
+            Ui.With(frm =>
+            {
+                Ui.Answer = dialog =>
+                {
+                    dialog.Controls.OfType<UITextBox>().Single().Text = name;
+                    dialog.Controls.OfType<UICheckBox>().Single().Checked = true;
+                    return true;
+                };
+                var lists = Ui.Get<UIComboTreeView>(frm, "SaveToList");
+                Ui.Click(frm, Ui.Get<Button>(frm, "BtnAddList"));
+                Ui.Pump(() => lists.Nodes.Cast<TreeNode>().Any(n => n.Text == name), 15);
+                var webView = Ui.Get<AxBrowser>(frm, "Browser").WebView;
+                Ui.Pump(() => webView.Source.ToString().Contains("/nbc/demo/list?session=" + Session(frm).Id), 15);
+            });
+        }
+
+        [Fact]
+        public void Results_not_yet_saved_are_sent_to_the_chosen_lists_once()
+        {
+            var listId = Ui.AddList("Save " + Guid.NewGuid());
+            Ui.With(frm =>
+            {
+                var session = Session(frm);
+                session.ListIds.Add(listId);
+                session.Cfg.IsSaveOnlyHasPhone = true;
+                var result = Ui.Get<AxScrape>(frm, "Result");
+                result.AddData(new Lead { ExtId = "1", Name = "Pearl Grill", Phone = "17112233" });
+                result.AddData(new Lead { ExtId = "2", Name = "No phone" });
+                Ui.Call(frm, "SaveToMyObsaLin");
+                Ui.Call(frm, "SaveToMyObsaLin");
+                Assert.Equal(new[] { "Pearl Grill" }, Ui.Leads(listId).Select(l => (string)l["Name"]));
+                Assert.Equal(new[] { 1, 0, 1 }, new[] { session.JmlInsert, session.JmlUpdate, session.JmlIgnored });
+                Assert.All(result.Datas, l => Assert.Equal(2, l.Progres));
+            });
+        }
+        private const string Target = "http://127.0.0.1:5080/site/detail/1/index.html";
+
+        private static void LeaveRunUnfinished()
+        {
+            Ui.With(frm =>
+            {
+                var session = Session(frm);
+                session.IsProcessing = true;
+                session.Targets.Add(new LeadTarget(Target, "Pearl Grill", Target, "zensarix", ""));
+                session.Results.Add(new Lead { ExtId = "9", Name = "Saved earlier" });
+                session.Logs.Add(new Log { Message = "Logged earlier" });
+                Ui.Call(frm, "SaveSession", true);
+            });
+        }
+
+        [Fact]
+        public void Reopening_an_unfinished_run_asks_and_continue_walks_its_saved_targets()
+        {
+            LeaveRunUnfinished();
+            Ui.With(frm =>
+            {
+                Assert.Contains(Ui.Dialogs, d => d.Contains(Ct.SessionNotCompleted.Replace("{ToolName}", "ZensaRix")));
+                Assert.True(Ui.Get<Button>(frm, "BtnContinue").Visible);
+                Assert.Contains(Ui.Get<AxScrape>(frm, "Result").Datas, l => l.Name == "Saved earlier");
+                Assert.Contains(Ui.Get<AxLog>(frm, "Log").Datas, l => l.Message == "Logged earlier");
+                Ui.Pump(() => Ui.Get<object>(frm, "Driver") != null, 20);
+                Ui.Click(frm, Ui.Get<Button>(frm, "BtnContinue"));
+                var webView = Ui.Get<AxBrowser>(frm, "Browser").WebView;
+                Ui.Pump(() => webView.Source.ToString() == Target, 30);
+                Assert.True(Session(frm).IsProcessing);
+            }, freshSession: false);
+        }
+
+        [Fact]
+        public void Reopening_an_unfinished_run_and_answering_no_starts_clean()
+        {
+            LeaveRunUnfinished();
+            Ui.With(frm =>
+            {
+                Assert.False(Ui.Get<Button>(frm, "BtnContinue").Visible);
+                Assert.Empty(Session(frm).Targets);
+                Assert.Empty(Ui.Get<AxScrape>(frm, "Result").Datas);
+            }, freshSession: false, answer: dialog => false);
+        }
+
+        [Fact]
+        public void Settings_ok_writes_them_back_and_cancel_leaves_them()
+        {
+            var session = new AppSession { Cfg = new AppSettings() };
+            foreach (var ok in new[] { false, true })
+            {
+                var frm = new FrmZensaRixSetting(session);
+                frm.Render();
+                frm.Controls["PhoneFormat"].Text = "+### ####";
+                frm.Controls["IntervalDetailMax"].Text = "9";
+                ((CheckBox)frm.Controls["IsSaveOnlyHasPhone"]).Checked = true;
+                frm.Shown += (s, e) => (ok ? frm.AcceptButton : frm.CancelButton).PerformClick();
+                frm.ShowDialog();
+                Assert.Equal(ok, frm.IsOK);
+                Assert.Equal(ok ? "+### ####" : "", session.Cfg.PhoneFormat);
+                Assert.Equal(ok ? 9 : 5, session.Cfg.IntervalDetailMax);
+                Assert.Equal(ok, session.Cfg.IsSaveOnlyHasPhone);
+            }
+        }
+        [Fact]
+        public void Driver_finds_elements_by_xpath_and_reads_their_text()
+        {
+            Ui.With(frm =>
+            {
+                var browser = Ui.Get<AxBrowser>(frm, "Browser");
+                Ui.Await(browser.InitDriver());
+                Assert.Same(browser.Driver, Ui.Get<object>(frm, "Driver"));
+                var title = Ui.Await(browser.Driver.FindElementSafe("//h1", true));
+                Assert.Equal("Restaurants", Ui.Await(title.EvaluateFunctionAsync<string>("element => element.textContent", title)));
+                Assert.Null(Ui.Await(browser.Driver.FindElementSafe("//h9", true)));
+                Assert.Null(Ui.Await(browser.Driver.FindElementSafe("not an xpath ((", true)));
+            });
+        }
+
+        [Fact]
+        public void Load_images_devtools_and_clear_cache_act_on_the_browser()
+        {
+            Ui.With(frm =>
+            {
+                var browser = Ui.Get<AxBrowser>(frm, "Browser");
+                var loads = 0;
+                browser.WebView.NavigationCompleted += (s, e) => loads++;
+                Ui.Get<CheckBox>(frm, "IsLoadImages").Checked = true;
+                Assert.True(browser.Cfg.IsAllowImages);
+                Ui.Pump(() => loads == 1, 20);
+
+                Ui.Click(frm, Ui.Get<ToolStripMenuItem>(frm, "MnClearCache"));
+                Ui.Pump(() => loads == 2, 20);
+                Assert.Single(Ui.Dialogs);
+                Assert.Contains("/site/index.html", browser.WebView.Source.ToString());
+
+                Ui.Await(browser.InitDriver());
+                Ui.Call(frm, "OpenDevToolsWindow");
+                Assert.True(browser.WebView.DevToolsContext.IsDevToolsActive);
+            });
+        }
     }
 }

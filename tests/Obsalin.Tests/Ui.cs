@@ -22,12 +22,12 @@ namespace Obsalin.Tests
         public static readonly string Api = System.Configuration.ConfigurationManager.AppSettings["ApiUrlMyObsaLin"];
         private static readonly HashSet<Form> answered = new HashSet<Form>();
 
-        public static void With(Action<FrmZensaRix> body, bool freshSession = true)
+        public static void With(Action<FrmZensaRix> body, bool freshSession = true, Func<Form, bool> answer = null)
         {
             if (freshSession) App.PathSessions = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Dialogs.Clear();
-            Answer = f => true;
+            Answer = answer ?? (f => true);
             var frm = Program.CreateTool();
             try
             {
@@ -72,6 +72,14 @@ namespace Obsalin.Tests
                 }
             }
         }
+
+        public static T Await<T>(System.Threading.Tasks.Task<T> task)
+        {
+            Pump(() => task.IsCompleted, 30);
+            return task.Result;
+        }
+
+        public static void Await(System.Threading.Tasks.Task task) => Pump(() => task.IsCompleted, 30);
 
         public static string AddList(string name)
         {
