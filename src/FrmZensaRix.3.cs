@@ -26,6 +26,7 @@ namespace Obsalin
                     Log.AdaPerubahan = true;
                     Result.Datas = Session.Results;
                     Result.AdaPerubahan = true;
+                    BtnExportToExcel.Visible = Result.Datas.Count > 0;
                     _p.FrmMenu.LblJum(_p.Account, Result.Datas.Count.ToString());
                     timerSaveSetting.Enabled = true;
 

@@ -51,18 +51,13 @@ namespace Microsoft.Web.WebView2.Core
         public void OpenDevToolsWindow() => DevTools = Owner.Launch("", Owner.TempDir(),
             $"http://127.0.0.1:{Port}/devtools/inspector.html?ws=127.0.0.1:{Port}/devtools/page/{Target}");
 
-        internal static async void Ignore(Task task)
-        {
-            try { await task.ConfigureAwait(false); } catch { }
-        }
-
-        // CDP errors throw InvalidOperationException, JS exceptions throw Exception.
+        // CDP error: InvalidOperationException; JS exception: Exception.
         internal async Task<JObject> Send(string method, JObject args = null)
         {
             var id = Interlocked.Increment(ref nextId);
             var tcs = calls[id] = new TaskCompletionSource<JObject>(TaskCreationOptions.RunContinuationsAsynchronously);
-            var msg = new JObject { ["id"] = id, ["method"] = method, ["params"] = args ?? new JObject() };
-            var bytes = new ArraySegment<byte>(Encoding.UTF8.GetBytes(msg.ToString(Formatting.None)));
+            var msg = new JObject { ["id"] = id, ["method"] = method, ["params"] = args ?? new JObject() }.ToString(Formatting.None);
+            var bytes = new ArraySegment<byte>(Encoding.UTF8.GetBytes(msg));
             await gate.WaitAsync().ConfigureAwait(false);
             try { await Ws.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None).ConfigureAwait(false); }
             finally { gate.Release(); }
@@ -117,19 +112,25 @@ namespace Microsoft.Web.WebView2.Core
                 failed = false;
             }
             else if (method == "Fetch.requestPaused")
-                Ignore(Send("Fetch.failRequest", new JObject { ["requestId"] = p["requestId"], ["errorReason"] = "BlockedByClient" }));
+                _ = Send("Fetch.failRequest", new JObject { ["requestId"] = p["requestId"], ["errorReason"] = "BlockedByClient" });
         }
 
-        internal void Go(string method, JObject args) => Ignore(GoAsync(method, args, Owner.AllowImages?.Invoke() ?? true));
-
-        async Task GoAsync(string method, JObject args, bool allow)
+        internal async void Go(string method, JObject args)
         {
+            var allow = Owner.AllowImages?.Invoke() ?? true;
             var images = new JObject { ["patterns"] = new JArray(new JObject { ["resourceType"] = "Image" }) };
-            await Send(allow ? "Fetch.disable" : "Fetch.enable", allow ? null : images).ConfigureAwait(false);
-            var r = await Send(method, args).ConfigureAwait(false);
-            failed = r["errorText"] != null;
-            if (!failed && args != null && r["loaderId"] == null)
-                Owner.Loaded(true); // same-document navigation: no load event follows
+            try
+            {
+                await Send(allow ? "Fetch.disable" : "Fetch.enable", allow ? null : images).ConfigureAwait(false);
+                var r = await Send(method, args).ConfigureAwait(false);
+                failed = r["errorText"] != null;
+                if (!failed && args != null && r["loaderId"] == null)
+                    Owner.Loaded(true); // same-document: no load event
+            }
+            catch
+            {
+                Owner.Loaded(false);
+            }
         }
     }
 }
@@ -167,24 +168,22 @@ namespace Microsoft.Web.WebView2.WinForms
         async Task Start()
         {
             var dir = CreationProperties?.UserDataFolder;
-            var line = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var line = new TaskCompletionSource<string>();
             Launch("--headless --disable-gpu --remote-debugging-port=0 --remote-debugging-address=127.0.0.1 --remote-allow-origins=* --window-size=1280,900",
                 string.IsNullOrEmpty(dir) ? TempDir() : dir, "about:blank", (s, e) =>
                 {
                     if (e.Data == null)
-                        line.TrySetException(new Exception("chromium exited before DevTools was listening"));
+                        line.TrySetException(new Exception("chromium exited"));
                     else if (e.Data.StartsWith("DevTools listening on "))
                         line.TrySetResult(e.Data);
                 });
             new CancellationTokenSource(30000).Token.Register(() => line.TrySetException(new TimeoutException("chromium start timed out")));
             var ws = await line.Task.ConfigureAwait(false);
             var port = new Uri(ws.Substring(ws.IndexOf("ws://"))).Port;
-            using var wc = new WebClient { Proxy = null };
-            var list = await wc.DownloadStringTaskAsync($"http://127.0.0.1:{port}/json/list").ConfigureAwait(false);
+            var list = await new WebClient { Proxy = null }.DownloadStringTaskAsync($"http://127.0.0.1:{port}/json/list").ConfigureAwait(false);
             var page = JArray.Parse(list).First(t => (string)t["type"] == "page");
             var core = new CoreWebView2 { Owner = this, Port = port, Target = (string)page["id"] };
-            using (var cts = new CancellationTokenSource(30000))
-                await core.Ws.ConnectAsync(new Uri((string)page["webSocketDebuggerUrl"]), cts.Token).ConfigureAwait(false);
+            await core.Ws.ConnectAsync(new Uri((string)page["webSocketDebuggerUrl"]), new CancellationTokenSource(30000).Token).ConfigureAwait(false);
             core.Loop();
             foreach (var m in new[] { "Page.enable", "Runtime.enable", "Network.enable" })
                 await core.Send(m).ConfigureAwait(false);
@@ -254,11 +253,8 @@ namespace WebView2.DevTools.Dom
 
         public bool IsDevToolsActive => Core.DevTools?.HasExited == false;
 
-        public async Task<HtmlElement[]> XPathAsync(string xpath)
-        {
-            var expr = $"({XPathFn}).call(document,{JsonConvert.ToString(xpath)})";
-            return await Collect(await Core.Send("Runtime.evaluate", new JObject { ["expression"] = expr, ["objectGroup"] = Group }).ConfigureAwait(false)).ConfigureAwait(false);
-        }
+        public Task<HtmlElement[]> XPathAsync(string xpath) => Collect(Core.Send("Runtime.evaluate",
+            new JObject { ["expression"] = $"({XPathFn}).call(document,{JsonConvert.ToString(xpath)})", ["objectGroup"] = Group }));
 
         public async Task<HtmlElement> WaitForXPathAsync(string xpath, int timeout = 30000)
         {
@@ -278,9 +274,10 @@ namespace WebView2.DevTools.Dom
 
         public Task DisposeAsync() => Core.Send("Runtime.releaseObjectGroup", new JObject { ["objectGroup"] = Group });
 
-        internal async Task<HtmlElement[]> Collect(JObject r)
+        internal async Task<HtmlElement[]> Collect(Task<JObject> array)
         {
-            var props = await Core.Send("Runtime.getProperties", new JObject { ["objectId"] = r["result"]["objectId"], ["ownProperties"] = true }).ConfigureAwait(false);
+            var id = (await array.ConfigureAwait(false))["result"]["objectId"];
+            var props = await Core.Send("Runtime.getProperties", new JObject { ["objectId"] = id, ["ownProperties"] = true }).ConfigureAwait(false);
             return props["result"].Where(p => int.TryParse((string)p["name"], out _)).OrderBy(p => int.Parse((string)p["name"]))
                 .Select(p => new HtmlElement(this, (string)p["value"]["objectId"])).ToArray();
         }
@@ -293,14 +290,13 @@ namespace WebView2.DevTools.Dom
 
         internal HtmlElement(WebView2DevToolsContext ctx, string id) => (this.ctx, this.id) = (ctx, id);
 
-        public async Task<HtmlElement[]> XPathAsync(string xpath) =>
-            await ctx.Collect(await Call(WebView2DevToolsContext.XPathFn, false, xpath).ConfigureAwait(false)).ConfigureAwait(false);
+        public Task<HtmlElement[]> XPathAsync(string xpath) => ctx.Collect(Call(WebView2DevToolsContext.XPathFn, false, xpath));
 
         public Task EvaluateFunctionAsync(string script, params object[] args) => EvaluateFunctionAsync<JToken>(script, args);
 
         public async Task<T> EvaluateFunctionAsync<T>(string script, params object[] args)
         {
-            var v = (await Call(script, true, new object[] { this }.Concat(args ?? new object[0]).ToArray()).ConfigureAwait(false))["result"]["value"];
+            var v = (await Call(script, true, (args ?? new object[0]).Prepend(this).ToArray()).ConfigureAwait(false))["result"]["value"];
             return v == null || v.Type == JTokenType.Null ? default : v.ToObject<T>();
         }
 
