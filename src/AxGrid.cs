@@ -23,7 +23,7 @@ namespace Obsalin
 
         protected void RefreshGrid()
         {
-            if (!AdaPerubahan) return;
+            if (!AdaPerubahan && Grid.RowCount == Datas.Count) return;
             AdaPerubahan = false;
             lock (Datas) Grid.DataSource = Datas.ToList();
         }

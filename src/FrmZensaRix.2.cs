@@ -79,6 +79,7 @@ namespace Obsalin
 
         public async void GetDetail()
         {
+            Progres.Visible = true;
             Start();
         }
 

@@ -105,7 +105,7 @@ namespace Sunny.UI
             Controls.Add(box);
             drop.Items.Add(new ToolStripControlHost(tree));
             box.Click += (s, e) => drop.Show(this, 0, Height);
-            tree.AfterCheck += (s, e) => box.Text = Text;
+            box.Paint += (s, e) => { if (box.Text != Text) box.Text = Text; };
         }
 
         public TreeNodeCollection Nodes => tree.Nodes;
