@@ -150,7 +150,7 @@ namespace Obsalin.Tests
                 Assert.All(result.Datas, l => Assert.Equal(2, l.Progres));
             });
         }
-        private const string Target = "http://127.0.0.1:5080/site/detail/1/index.html";
+        private static readonly string Target = Ui.Api + "/site/detail/1/index.html";
 
         private static void LeaveRunUnfinished()
         {
@@ -250,6 +250,13 @@ namespace Obsalin.Tests
                 Ui.Call(frm, "OpenDevToolsWindow");
                 Assert.True(browser.WebView.DevToolsContext.IsDevToolsActive);
             });
+        }
+        [Fact]
+        public void Phones_keep_their_digits_pass_the_initials_filter_and_fill_the_format()
+        {
+            Assert.Equal("97317112233", "+973 1711-2233".FormatPhone("", ""));
+            Assert.Equal("", "+62 811 222".FormatPhone("", "973, 974"));
+            Assert.Equal("+973 1711 2233", "973-17112233".FormatPhone("+### #### ####", "973"));
         }
     }
 }
