@@ -48,18 +48,24 @@ namespace Obsalin.Tests
             });
         }
 
+        // Checks the list in Save to list and presses Start; returns once the run is processing.
+        private static void StartWithList(FrmZensaRix frm, string listId)
+        {
+            var lists = Ui.Get<UIComboTreeView>(frm, "SaveToList");
+            Ui.Pump(() => lists.Nodes.ContainsKey(listId), 10);
+            lists.Nodes[listId].Checked = true;
+            Ui.Click(frm, Ui.Get<Button>(frm, "BtnProses"));
+            Ui.Pump(() => Session(frm).IsProcessing, 10);
+        }
+
         [Fact]
         public void Start_with_a_list_walks_the_browser_until_it_stops_itself()
         {
             var listId = Ui.AddList("Walk " + Guid.NewGuid());
             Ui.With(frm =>
             {
-                var lists = Ui.Get<UIComboTreeView>(frm, "SaveToList");
-                Ui.Pump(() => lists.Nodes.ContainsKey(listId), 10);
-                lists.Nodes[listId].Checked = true;
                 FastIntervals(frm);
-                Ui.Click(frm, Ui.Get<Button>(frm, "BtnProses"));
-                Ui.Pump(() => Session(frm).IsProcessing, 10);
+                StartWithList(frm, listId);
                 Assert.False(Ui.Get<Control>(frm, "SaveToList").Enabled);
                 Assert.Equal(Ct.Stop, Ui.Get<Button>(frm, "BtnProses").Text);
                 Assert.Equal(new[] { listId }, Session(frm).ListIds);
@@ -78,11 +84,7 @@ namespace Obsalin.Tests
             var listId = Ui.AddList("Stop " + Guid.NewGuid());
             Ui.With(frm =>
             {
-                var lists = Ui.Get<UIComboTreeView>(frm, "SaveToList");
-                Ui.Pump(() => lists.Nodes.ContainsKey(listId), 10);
-                lists.Nodes[listId].Checked = true;
-                Ui.Click(frm, Ui.Get<Button>(frm, "BtnProses"));
-                Ui.Pump(() => Session(frm).IsProcessing, 10);
+                StartWithList(frm, listId);
                 Ui.Click(frm, Ui.Get<Button>(frm, "BtnProses"));
                 Ui.Pump(() => !Session(frm).IsProcessing, 10);
                 Assert.True(Ui.Get<Control>(frm, "Category").Enabled);
