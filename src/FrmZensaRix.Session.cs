@@ -19,6 +19,7 @@ namespace Obsalin
         private const string Z80LSPY66 = nameof(GetList);
         private static readonly HttpClient Api = new HttpClient();
         private readonly object sessionFileLock = new object();
+        private readonly object saveToDbLock = new object();
 
         private string Zaa5D783BAC() => ToolName;
 
@@ -120,25 +121,29 @@ namespace Obsalin
             Browser.WebView.CoreWebView2.OpenDevToolsWindow();
         }
 
-        // Sends the results not yet saved to the lists chosen in SaveToList.
+        // Sends the results not yet saved to the lists chosen in SaveToList; one save at a time, so
+        // the last save at stop and a timer tick never send the same results twice.
         private void SaveToMyObsaLin()
         {
-            List<Lead> pending;
-            lock (Result.Datas) pending = Result.Datas.Where(x => x.Progres < 2).ToList();
-            var ignored = pending.Where(x => Session.Cfg.IsSaveOnlyHasPhone && string.IsNullOrEmpty(x.Phone)).ToList();
-            var leads = pending.Except(ignored).ToList();
-            if (leads.Count > 0 && Session.ListIds.Count > 0)
+            lock (saveToDbLock)
             {
-                var body = JsonConvert.SerializeObject(new { listIds = Session.ListIds, leads });
-                var response = Api.PostAsync($"{Account.Cfg.ApiUrlMyObsaLin}/api/leads?account={Uri.EscapeDataString(Account.Code)}", new StringContent(body, Encoding.UTF8, "application/json")).Result;
-                var answer = JObject.Parse(response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result);
-                Session.JmlInsert += (int)answer["insert"];
-                Session.JmlUpdate += (int)answer["update"];
-                Session.JmlIgnored += (int)answer["ignored"];
-                leads.ForEach(x => x.Progres = 2);
+                List<Lead> pending;
+                lock (Result.Datas) pending = Result.Datas.Where(x => x.Progres < 2).ToList();
+                var ignored = pending.Where(x => Session.Cfg.IsSaveOnlyHasPhone && string.IsNullOrEmpty(x.Phone)).ToList();
+                var leads = pending.Except(ignored).ToList();
+                if (leads.Count > 0 && Session.ListIds.Count > 0)
+                {
+                    var body = JsonConvert.SerializeObject(new { listIds = Session.ListIds, leads });
+                    var response = Api.PostAsync($"{Account.Cfg.ApiUrlMyObsaLin}/api/leads?account={Uri.EscapeDataString(Account.Code)}", new StringContent(body, Encoding.UTF8, "application/json")).Result;
+                    var answer = JObject.Parse(response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result);
+                    Session.JmlInsert += (int)answer["insert"];
+                    Session.JmlUpdate += (int)answer["update"];
+                    Session.JmlIgnored += (int)answer["ignored"];
+                    leads.ForEach(x => x.Progres = 2);
+                }
+                Session.JmlIgnored += ignored.Count;
+                ignored.ForEach(x => x.Progres = 2);
             }
-            Session.JmlIgnored += ignored.Count;
-            ignored.ForEach(x => x.Progres = 2);
         }
     }
 }
