@@ -91,6 +91,7 @@ namespace Obsalin
             catch (Exception ex)
             {
                 AddLog(string.Format("Gagal (Step: {0}) {1}", step, ex.Message), "", true);
+                BtnProses.Enabled = true;
             }
         }
     }

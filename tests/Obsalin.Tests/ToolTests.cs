@@ -36,15 +36,26 @@ namespace Obsalin.Tests
         }
 
         [Fact]
-        public void Start_without_a_list_warns_and_changes_nothing()
+        public void Start_without_a_list_or_a_limit_changes_nothing()
         {
+            var listId = Ui.AddList("No limit " + Guid.NewGuid());
             Ui.With(frm =>
             {
-                Ui.Click(frm, Ui.Get<Button>(frm, "BtnProses"));
+                var start = Ui.Get<Button>(frm, "BtnProses");
+                Ui.Click(frm, start);
                 Ui.Pump(() => Ui.Dialogs.Any(d => d.Contains(Ct.SelectListBeforeStart)), 10);
                 Assert.False(Session(frm).IsProcessing);
                 Assert.True(Ui.Get<Control>(frm, "Category").Enabled);
-                Assert.Equal(Ct.Start, Ui.Get<Button>(frm, "BtnProses").Text);
+                Assert.Equal(Ct.Start, start.Text);
+
+                var lists = Ui.Get<UIComboTreeView>(frm, "SaveToList");
+                Ui.Pump(() => lists.Nodes.ContainsKey(listId), 10);
+                lists.Nodes[listId].Checked = true;
+                Ui.Get<Control>(frm, "LimitResults").Text = "";
+                Ui.Click(frm, start);
+                Ui.Pump(() => Ui.Get<AxLog>(frm, "Log").Datas.Any(l => l.Message.StartsWith("Gagal (Step: 3)")), 10);
+                Assert.False(Session(frm).IsProcessing);
+                Assert.True(start.Enabled);
             });
         }
 
@@ -75,6 +86,7 @@ namespace Obsalin.Tests
                 Assert.Contains(logs, l => l.Message == Ct.NoResultStop);
                 Assert.True(Ui.Get<Control>(frm, "SaveToList").Enabled);
                 Assert.Equal(Ct.Start, Ui.Get<Button>(frm, "BtnProses").Text);
+                Assert.True(Ui.Get<Button>(frm, "BtnProses").Visible);
             });
         }
 
