@@ -196,7 +196,7 @@ namespace Obsalin
 
                         if (!string.IsNullOrEmpty(dt.Phone))
                         {
-                            previousLead = Result.Datas.FirstOrDefault(x => x.Name == dt.Name);
+                            previousLead = Result.Datas.FirstOrDefault(x => x.Name == dt.Name && x.Phone == dt.Phone);
 
                             if (previousLead != null)
                             {
@@ -251,7 +251,7 @@ namespace Obsalin
 
                                 Invoke(new Action(() => ShowResult(dt, tabRes)));
 
-                                Session.LastUpdate = DateTime.Now;
+                                Session.LastUpdate = DateTime.UtcNow;
                                 SaveSession(false);
 
                                 var menuSite = CallSite<Action<CallSite, object, Account, string>>.Create(
@@ -303,7 +303,7 @@ namespace Obsalin
 
                 Session.LastProcess = "";
 
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
 
                 SaveSession(false);
 
@@ -328,7 +328,7 @@ namespace Obsalin
                 }
 
                 stage = 22;
-                Browser.WebView.CoreWebView2.Navigate(category);
+                if (!string.IsNullOrEmpty(category)) Browser.WebView.CoreWebView2.Navigate(category);
                 var baseUrl = BaseConfig<TranslationText>.Current.Completed.Replace(
                     Module1.SERT("壪壮壿壸壬壮壿壴壪壩壖壴壪壴壢壩", 1006137419), ToolName);
 

@@ -73,6 +73,7 @@ namespace Obsalin
                     {
                         AddLog(Module1.SERT("ࠐࠞࠍࠛࠈࡠࠉ࡝ࡁࡆࠉ࠘ࠍࠕࠕ࡝ࠐࠞ࠙ࠋ࠘ࠑࠏࡕࠏࠊࠌࡍࠑࠑࠞࠍࡕ࠘", 2027529274), Module1.SERT("粝粺粲粻", 320896212), true);
                         StopScrape();
+                        return;
                     }
                     stepIndex = 3;
                     var containers = await container.XPathAsync(selector);

@@ -34,6 +34,7 @@ namespace Obsalin
         private WebView2DevToolsContext Driver;
         private bool IsLastSessionNotCompleted = false;
         private DateTime LastUpdateSession = DateTime.Now;
+        private UIContextMenuStrip mnOtherOptions;
 
         private List<string> LstStr = new List<string>();
         private readonly HtmlParser Parser = new HtmlParser();
@@ -148,7 +149,8 @@ namespace Obsalin
             }
             else
             {
-                var mnOtherOptions = new UIContextMenuStrip
+                mnOtherOptions?.Dispose(); // the menu of the last click
+                mnOtherOptions = new UIContextMenuStrip
                 {
                     UseAnimation = true,
                     UseNumber = false

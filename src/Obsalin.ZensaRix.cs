@@ -211,9 +211,9 @@ namespace Obsalin
     public class BahrainyellowUser
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private BahrainyellowUser userData;
+        private BahrainyellowUserData userData;
         
-        public BahrainyellowUser data
+        public BahrainyellowUserData data
         {
             get
             {
