@@ -16,12 +16,10 @@ namespace Obsalin
     {
         private const int _catEvents = 1;
         private const int _catFinance = 2;
-        private const string Z80LSPY66 = nameof(GetList);
+        private const string ProcessGetList = nameof(GetList);
         private static readonly HttpClient Api = new HttpClient();
         private readonly object sessionFileLock = new object();
         private readonly object saveToDbLock = new object();
-
-        private string Zaa5D783BAC() => ToolName;
 
         private string SessionFile => Path.Combine(App.PathSessions, $"{Account.Code}_{ToolCode}.json");
 

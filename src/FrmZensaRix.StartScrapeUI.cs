@@ -35,12 +35,10 @@ namespace Obsalin
                 Session.IsDebug = IsDebug.Checked;
                 Session.IsLoadImage = IsLoadImages.Checked;
                 step = 4;
-                Session.LastProcess = Z80LSPY66;
+                Session.LastProcess = ProcessGetList;
 
                 AddLog(BaseConfig<TranslationText>.Current.Starting, "", true);
-                #region
-                ((dynamic)FrmMenu).SetAccount(Account, Zaa5D783BAC());
-                #endregion
+                FrmMenu.SetAccount(Account, ToolName);
                 Log.ClearData();
                 Result.ClearData();
                 Session.Targets.Clear();
