@@ -6,7 +6,7 @@ namespace Obsalin
 {
     public partial class FrmZensaRix : FrmWithCallBack
     {
-        #region Ho
+        #region Mount session
 
         public async void MountSession()
         {
@@ -16,9 +16,8 @@ namespace Obsalin
             if (IsLastSessionNotCompleted)
             {
                 IsLastSessionNotCompleted = false;
-                var _p = this;
                 var msg = BaseConfig<TranslationText>.Current.SessionNotCompleted.Replace("{ToolName}", ToolName);
-                var dr = _p.ShowAskDialog("", msg, UIStyle.Orange, true);
+                var dr = ShowAskDialog("", msg, UIStyle.Orange, true);
                 if (dr)
                 {
                     this.BtnContinue.Visible = true;
@@ -27,7 +26,7 @@ namespace Obsalin
                     Result.Datas = Session.Results;
                     Result.AdaPerubahan = true;
                     BtnExportToExcel.Visible = Result.Datas.Count > 0;
-                    _p.FrmMenu.LblJum(_p.Account, Result.Datas.Count.ToString());
+                    FrmMenu.LblJum(Account, Result.Datas.Count.ToString());
                     timerSaveSetting.Enabled = true;
 
 
@@ -64,22 +63,20 @@ namespace Obsalin
 
         private async void HandlerSettingClick(object sender, EventArgs e)
         {
-            var rer = Session.Cfg.FilterUrls;
+            var filterUrls = Session.Cfg.FilterUrls;
             FrmZensaRixSetting frm = new FrmZensaRixSetting(Session);
             frm.Render();
             frm.ShowDialog();
             if (frm.IsOK)
             {
                 SaveSession(true);
-                var ext3 = Session.Cfg.FilterUrls;
-                if (rer != ext3)
+                if (filterUrls != Session.Cfg.FilterUrls)
                 {
                     Driver?.DisposeAsync();
                     Browser?.DisposeBrowser();
                     SetupBrowser();
                     await Browser.InitBrowser();
                 }
-                ext3 = null;
             }
 
             frm.Dispose();
