@@ -11,15 +11,15 @@ namespace Obsalin;
 
 public partial class FrmZensaRix : FrmWithCallBack
 {
-    private async void UIButton3_Click(object sender, EventArgs e)
+    private async void ClearCacheAndReload_Click(object sender, EventArgs e)
     {
-        if (ShowAskDialog(Module1.SERT("", 508836250), Module1.SERT("", 958653543), UIStyle.Orange, 0 != 0))
+        if (ShowAskDialog(Module1.SERT("", 508836250), Module1.SERT("", 958653543), UIStyle.Orange, false))
         {
-            string text = await WebView2Helper.ClearCache(this.Browser.WebView);
-            if (!string.IsNullOrEmpty(text))
+            string url = await WebView2Helper.ClearCache(this.Browser.WebView);
+            if (!string.IsNullOrEmpty(url))
             {
-                UIMessageTip.ShowOk(global::TranslationText.Current.Successfully, -1, default(bool?), default(Point?), 0 != 0);
-                await this.Browser.NavigateAndWaitAsync(text, 30000);
+                UIMessageTip.ShowOk(global::TranslationText.Current.Successfully, -1, null, null, false);
+                await this.Browser.NavigateAndWaitAsync(url, 30000);
             }
         }
     }
@@ -28,7 +28,7 @@ public partial class FrmZensaRix : FrmWithCallBack
     {
         try
         {
-            ((Control)this).Invoke(new Action(ShowDetail));
+            Invoke(new Action(ShowDetail));
         }
         catch (Exception ex)
         {
@@ -45,22 +45,15 @@ public partial class FrmZensaRix : FrmWithCallBack
         {
             if (this.IsDevelopment)
             {
-                int toolId = this.ToolId;
-                int objId = 201;
-                App.IsiListKode(toolId, objId, Module1.SERT("", 1517611843), Module1.SERT("", 565102675));
-                int toolId2 = this.ToolId;
-                int objId2 = 201;
-                App.IsiListKode(toolId2, objId2, Module1.SERT("", 1829729740), Module1.SERT("", 1387215534));
-                int toolId3 = this.ToolId;
-                int objId3 = 201;
-                App.IsiListKode(toolId3, objId3, Module1.SERT("", 557444529), Module1.SERT("", 1177271805));
+                App.IsiListKode(ToolId, 201, Module1.SERT("", 1517611843), Module1.SERT("", 565102675));
+                App.IsiListKode(ToolId, 201, Module1.SERT("", 1829729740), Module1.SERT("", 1387215534));
+                App.IsiListKode(ToolId, 201, Module1.SERT("", 557444529), Module1.SERT("", 1177271805));
             }
-            ((Control)this).Invoke(new Action(context.Run));
+            Invoke(new Action(context.Run));
         }
         catch (Exception ex)
         {
-            Exception exz = ex;
-            this.AddLog(string.Format(Module1.SERT("", 907645872), context.Step, exz.Message), Module1.SERT("嫻嫌嫌嫑嫌", 1146641086), true);
+            this.AddLog(string.Format(Module1.SERT("", 907645872), context.Step, ex.Message), Module1.SERT("嫻嫌嫌嫑嫌", 1146641086), true);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Obsalin
             BtnExportToExcel.Click += BtnExportToExcel_Click;
             BtnActions.Click += BtnActions_Click;
             BtnOtherOptions.Click += BtnOtherOptions_Click;
-            MnClearCache.Click += UIButton3_Click;
+            MnClearCache.Click += ClearCacheAndReload_Click;
             MnTest.Click += MnTest_Click;
             Category.SelectedIndexChanged += Category_SelectedIndexChanged;
             LimitResults.KeyDown += LimitResults_KeyDown;
