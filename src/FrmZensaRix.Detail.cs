@@ -18,9 +18,8 @@ namespace Obsalin
         public override async void Start()
         {
             var stage = 0;
-            var session = new DataList();
             Session.LastProcess = "";
-            var category = "";
+            var lastUrl = "";
             try
             {
                 if (IsDevelopment)
@@ -34,13 +33,13 @@ namespace Obsalin
 
                 stage = 1;
                 var index = 0;
-                var Total = Session.Targets.Count;
+                var total = Session.Targets.Count;
                 Invoke(new Action(() =>
                 {
                     Progres.Minimum = 0;
-                    Progres.Maximum = Total;
+                    Progres.Maximum = total;
                     Progres.Value = 0;
-                    Progres.Text = "0/" + Total;
+                    Progres.Text = "0/" + total;
                 }));
 
                 stage = 2;
@@ -57,13 +56,13 @@ namespace Obsalin
                     var dt = target.Adapt<Lead>();
                     index += 1;
 
-                    category = dt.Url;
+                    lastUrl = dt.Url;
 
                     AddLog(string.Format(
                                Module1.SERT("", 611482547),
                                BaseConfig<TranslationText>.Current.GetDetail,
                                index,
-                               Total, dt.Name),
+                               total, dt.Name),
                            Module1.SERT("鵉鵮鵦鵯", 843160832), true);
 
                     await Browser.NavigateAndWaitAsync(dt.Url, 30000);
@@ -74,36 +73,35 @@ namespace Obsalin
                     }
 
                     stage = 5;
-                    var href = "";
 
-                    var name = App.ProsesCode(ToolId, Module1.SERT("", 633486627));
-                    if (name.IsNullOrEmpty())
+                    var rowXPath = App.ProsesCode(ToolId, Module1.SERT("", 633486627));
+                    if (rowXPath.IsNullOrEmpty())
                     {
-                        name = Module1.SERT("", 746254522);
+                        rowXPath = Module1.SERT("", 746254522);
                     }
 
-                    var phone = App.ProsesCode(ToolId, Module1.SERT("ᗘᗺᗫᗛᗺᗫᗾᗶᗳᗀᗑᗾᗲᗺ", 1013126559));
-                    if (phone.IsNullOrEmpty())
+                    var nameXPath = App.ProsesCode(ToolId, Module1.SERT("ᗘᗺᗫᗛᗺᗫᗾᗶᗳᗀᗑᗾᗲᗺ", 1013126559));
+                    if (nameXPath.IsNullOrEmpty())
                     {
-                        phone = Module1.SERT("", 992456976);
+                        nameXPath = Module1.SERT("", 992456976);
                     }
 
-                    var email = App.ProsesCode(ToolId, Module1.SERT("", 216971570));
-                    if (email.IsNullOrEmpty())
+                    var phoneXPath = App.ProsesCode(ToolId, Module1.SERT("", 216971570));
+                    if (phoneXPath.IsNullOrEmpty())
                     {
-                        email = Module1.SERT("", 245455891);
+                        phoneXPath = Module1.SERT("", 245455891);
                     }
 
-                    var company = App.ProsesCode(ToolId, Module1.SERT("", 101897092));
-                    if (company.IsNullOrEmpty())
+                    var addressXPath = App.ProsesCode(ToolId, Module1.SERT("", 101897092));
+                    if (addressXPath.IsNullOrEmpty())
                     {
-                        company = Module1.SERT("", 1725359205);
+                        addressXPath = Module1.SERT("", 1725359205);
                     }
 
-                    var address = App.ProsesCode(ToolId, Module1.SERT("", 1515420032));
-                    if (address.IsNullOrEmpty())
+                    var websiteXPath = App.ProsesCode(ToolId, Module1.SERT("", 1515420032));
+                    if (websiteXPath.IsNullOrEmpty())
                     {
-                        address = Module1.SERT("#\"\"id{Vnbcyldc~%Mnal~~!*zhoadcf~*$P", 664338445);
+                        websiteXPath = Module1.SERT("#\"\"id{Vnbcyldc~%Mnal~~!*zhoadcf~*$P", 664338445);
                     }
 
                     await Task.Delay(3000);
@@ -112,15 +110,15 @@ namespace Obsalin
                     dt.ExtId = null;
 
                     stage = 6;
-                    var row = await Driver.FindElementSafe(name, true);
+                    var row = await Driver.FindElementSafe(rowXPath, true);
 
                     stage = 7;
-                    var rows = await row.XPathAsync(phone);
+                    var nameCells = await row.XPathAsync(nameXPath);
 
-                    if (rows.Length > 0)
+                    if (nameCells.Length > 0)
                     {
-                        dt.Name = await rows[0].EvaluateFunctionAsync<string>(
-                            "element => element.textContent", rows[0]);
+                        dt.Name = await nameCells[0].EvaluateFunctionAsync<string>(
+                            "element => element.textContent", nameCells[0]);
                     }
                     else
                     {
@@ -136,12 +134,12 @@ namespace Obsalin
                     }
 
                     stage = 9;
-                    var nameCells = await row.XPathAsync(email);
+                    var phoneCells = await row.XPathAsync(phoneXPath);
 
-                    if (nameCells.Length > 0)
+                    if (phoneCells.Length > 0)
                     {
-                        dt.Phone = await nameCells[0].EvaluateFunctionAsync<string>(
-                            "element => element.textContent", nameCells[0]);
+                        dt.Phone = await phoneCells[0].EvaluateFunctionAsync<string>(
+                            "element => element.textContent", phoneCells[0]);
 
                         dt.Phone = Regex.Replace(dt.Phone,
                             Module1.SERT("記訁記︅℁", 359125), "");
@@ -213,24 +211,23 @@ namespace Obsalin
                         if (previousLead == null)
                         {
                             stage = 12;
-                            var phoneCells = await row.XPathAsync(company);
+                            var addressCells = await row.XPathAsync(addressXPath);
 
-                            if (phoneCells.Length > 0)
+                            if (addressCells.Length > 0)
                             {
-                                var firstName = await phoneCells[0].EvaluateFunctionAsync<string>(
-                                    "element => element.textContent", phoneCells[0]);
-                                dt.Address = firstName;
+                                dt.Address = await addressCells[0].EvaluateFunctionAsync<string>(
+                                    "element => element.textContent", addressCells[0]);
                             }
 
                             dt.Country = Module1.SERT("1235124", 1611039810);
 
                             stage = 13;
-                            var emailCells = await row.XPathAsync(address);
+                            var websiteCells = await row.XPathAsync(websiteXPath);
 
-                            if (emailCells.Length > 0)
+                            if (websiteCells.Length > 0)
                             {
-                                dt.Website = await emailCells[0].EvaluateFunctionAsync<string>(
-                                    Module1.SERT("ᢐᣕᣈᣋᣕᢐᣛᢜᢛᢛᢐᢇᢡᢐᢍᢁ", 846928117), emailCells[0]);
+                                dt.Website = await websiteCells[0].EvaluateFunctionAsync<string>(
+                                    Module1.SERT("ᢐᣕᣈᣋᣕᢐᣛᢜᢛᢛᢐᢇᢡᢐᢍᢁ", 846928117), websiteCells[0]);
                             }
 
                             stage = 16;
@@ -288,12 +285,12 @@ namespace Obsalin
                     }
 
                     stage = 19;
-                    var rowIndex = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin,
+                    var delay = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin,
                         Session.Cfg.IntervalDetailMax);
 
-                    ShowWaiting(rowIndex);
+                    ShowWaiting(delay);
 
-                    await Task.Delay(rowIndex * 1000);
+                    await Task.Delay(delay * 1000);
                 }
 
                 stage = 20;
@@ -308,10 +305,10 @@ namespace Obsalin
                 SaveSession(false);
 
                 stage = 21;
-                var total = 10000;
+                var timeout = 10000;
                 var attempt = 0;
 
-                while (attempt < total / 100)
+                while (attempt < timeout / 100)
                 {
                     var pending = Result.Datas.Where(x =>
                     {
@@ -328,12 +325,12 @@ namespace Obsalin
                 }
 
                 stage = 22;
-                if (!string.IsNullOrEmpty(category)) Browser.WebView.CoreWebView2.Navigate(category);
-                var baseUrl = BaseConfig<TranslationText>.Current.Completed.Replace(
+                if (!string.IsNullOrEmpty(lastUrl)) Browser.WebView.CoreWebView2.Navigate(lastUrl);
+                var message = BaseConfig<TranslationText>.Current.Completed.Replace(
                     Module1.SERT("壪壮壿壸壬壮壿壴壪壩壖壴壪壴壢壩", 1006137419), ToolName);
 
-                AddLog(baseUrl, Module1.SERT("鳓鳴鳼鳵", 118594714), true);
-                ShowSuccessDialog(baseUrl, true);
+                AddLog(message, Module1.SERT("鳓鳴鳼鳵", 118594714), true);
+                ShowSuccessDialog(message, true);
             }
             catch (Exception failure)
             {
