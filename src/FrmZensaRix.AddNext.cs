@@ -17,41 +17,41 @@ namespace Obsalin
     {
         async void AddNext()
         {
-            var attemptCount = 0;
+            var step = 0;
             try
             {
                 if (IsDevelopment)
                     App.IsiListKode(this.ToolId, 201, "", "");
 
-                attemptCount = 1;
+                step = 1;
                 Session.LastProcess = "";
 
-                attemptCount = 2;
-                var elementCount = new RandomGenerator().RandomNumber(Session.Cfg.IntervalListMin, Session.Cfg.IntervalListMax);
-                ShowWaiting(elementCount);
-                await Task.Delay(elementCount * 1000);
+                step = 2;
+                var delay = new RandomGenerator().RandomNumber(Session.Cfg.IntervalListMin, Session.Cfg.IntervalListMax);
+                ShowWaiting(delay);
+                await Task.Delay(delay * 1000);
 
-                var selector = App.ProsesCode(ToolId, "");
-                if (selector.IsNullOrEmpty())
-                    selector = "";
+                var noResultsXPath = App.ProsesCode(ToolId, "");
+                if (noResultsXPath.IsNullOrEmpty())
+                    noResultsXPath = "";
 
-                attemptCount = 6;
-                var element = await WebView2Helper.FindElementSafe(Driver, selector, true);
-                if (element != null)
+                step = 6;
+                var noResults = await WebView2Helper.FindElementSafe(Driver, noResultsXPath, true);
+                if (noResults != null)
                 {
-                    attemptCount = 7;
+                    step = 7;
                     StopScrape();
                     AddLog(BaseConfig<CT>.Current.NoResultStop, "ﳯﳈﳀﳉ", true);
                     ShowWarningDialog(BaseConfig<CT>.Current.NoResultStop, true);
                     return;
                 }
 
-                attemptCount = 7;
+                step = 7;
                 await GetList();
 
-                var childIndex = Session.Targets.Count;
-                attemptCount = 8;
-                if (childIndex > 0)
+                var targetCount = Session.Targets.Count;
+                step = 8;
+                if (targetCount > 0)
                 {
                     if (Session.IsProcessing)
                         GetDetail();
@@ -65,7 +65,7 @@ namespace Obsalin
             }
             catch (Exception failure)
             {
-                AddLog(string.Format("", attemptCount, failure.Message), "慧慐慐慍慐", true);
+                AddLog(string.Format("", step, failure.Message), "慧慐慐慍慐", true);
                 StopScrape();
             }
         }
