@@ -161,13 +161,13 @@ namespace Obsalin
                     Checked = Browser != null && Browser.WebView.DevToolsContext != null && Browser.WebView.DevToolsContext.IsDevToolsActive,
                     Text = SERT("眩眊眘眔眏眐眊眘")
                 };
-                var MnLoadImages = new ToolStripMenuItem
+                var mnLoadImages = new ToolStripMenuItem
                 {
                     Name = "MnLoadImages",
                     Checked = IsLoadImages.Checked,
                     Text = SERT("睪睞眹睖睗睘睚睖眹")
                 };
-                var MnDebug = new ToolStripMenuItem
+                var mnDebug = new ToolStripMenuItem
                 {
                     Name = "MnDebug",
                     Checked = IsDebug.Checked,
@@ -175,14 +175,14 @@ namespace Obsalin
                 };
 
                 mnDevTools.Click += (s, h) => this.OpenDevToolsWindow();
-                MnLoadImages.Click += (s, h) => this.IsLoadImages.Checked = !this.IsLoadImages.Checked;
-                MnDebug.Click += (s, h) => this.IsDebug.Checked = !this.IsDebug.Checked;
+                mnLoadImages.Click += (s, h) => this.IsLoadImages.Checked = !this.IsLoadImages.Checked;
+                mnDebug.Click += (s, h) => this.IsDebug.Checked = !this.IsDebug.Checked;
 
                 mnOtherOptions.Items.AddRange(new ToolStripItem[]
                 {
                     mnDevTools,
-                    MnLoadImages,
-                    MnDebug
+                    mnLoadImages,
+                    mnDebug
                 });
                 BtnOtherOptions.ShowContextMenuStrip(mnOtherOptions, 0, BtnOtherOptions.Height);
             }
@@ -294,12 +294,12 @@ namespace Obsalin
 
         private async void SetupForm(Account account, object frmMenu)
         {
-            int e = 0;
+            int step = 0;
             this.Account = account;
             this.FrmMenu = frmMenu as FrmMenu;
             try
             {
-                e = 1;
+                step = 1;
                 this.Session = new AppSession()
                 {
                     Cfg = account.Cfg.Clone(),
@@ -316,21 +316,21 @@ namespace Obsalin
                 this.OnSetupFormSuccess(this.Account, this.FrmMenu);
 
                 // Set Data List
-                e = 2;
+                step = 2;
                 await this.SetDataList();
             }
             catch (Exception ex)
             {
-                AddLog(String.Format(global::Module1.SERT("կՙՈՉՌվՎՓՋՏՙՎԜՏՈՙՌԜՇԌՁԜԆԜՇԍՁ", 751568188), e, ex.Message), global::Module1.SERT("枦枑枑枌枑", 773285859), true);
+                AddLog(String.Format(global::Module1.SERT("կՙՈՉՌվՎՓՋՏՙՎԜՏՈՙՌԜՇԌՁԜԆԜՇԍՁ", 751568188), step, ex.Message), global::Module1.SERT("枦枑枑枌枑", 773285859), true);
             }
         }
 
         private void SetupBrowser()
         {
-            int e = 0;
+            int step = 0;
             try
             {
-                e = 1;
+                step = 1;
                 string Folder = String.Concat(App.PathSessions, this.Account.Code, global::Module1.SERT("쾺", 1967050647), this.Account.Id, global::Module1.SERT("読", 2066909937));
                 string cId = GetCategoryId(Session.Category);
                 string Url = UrlUtama + global::Module1.SERT("\uee52", 545517181) + cId;
@@ -347,17 +347,17 @@ namespace Obsalin
                     IsDebug = IsDebug.Checked,
                 };
                 this.Browser = new AxBrowser(Cfg);
-                e = 2;
-                Browser.BrowserInitiated += new Action(OnBrowserInitiated);
-                Browser.BrowserReady += new Action(OnBrowserReady);
-                Browser.DriverInitiated += new Action(OnDriverInitiated);
-                Browser.ResponseFiltered += new EventHandler<ObsalinEventArgs>(OnResponseFiltered);
-                e = 3;
+                step = 2;
+                Browser.BrowserInitiated += OnBrowserInitiated;
+                Browser.BrowserReady += OnBrowserReady;
+                Browser.DriverInitiated += OnDriverInitiated;
+                Browser.ResponseFiltered += OnResponseFiltered;
+                step = 3;
                 MainContainer.Panel1.Controls.Add(Browser.WebView);
             }
             catch (Exception ex)
             {
-                AddLog(String.Format(global::Module1.SERT("կՙՈՉՌվՎՓՋՏՙՎԜՏՈՙՌԜՇԌՁԜԆԜՇԍՁ", 751568188), e, ex.Message), global::Module1.SERT("枦枑枑枌枑", 773285859), true);
+                AddLog(String.Format(global::Module1.SERT("կՙՈՉՌվՎՓՋՏՙՎԜՏՈՙՌԜՇԌՁԜԆԜՇԍՁ", 751568188), step, ex.Message), global::Module1.SERT("枦枑枑枌枑", 773285859), true);
             }
         }
 
